@@ -4,6 +4,14 @@ using Elbenor.Biz.Factory;
 
 namespace Elbenor.Biz.Categories
 {
+	//the main categories' ids; their names, lowercased, are their image folders
+	public enum MainCat
+	{ People = 1,
+	  Places = 2,
+	  Things = 3
+	}
+
+
 	[Serializable] 
 	public abstract class Category
 	{

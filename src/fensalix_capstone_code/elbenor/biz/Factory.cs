@@ -326,7 +326,7 @@ namespace Elbenor.Biz.Factory
 				                         Path.GetFullPath(
 				                              AppDomain.CurrentDomain.BaseDirectory
 														), 
-			                             "images\\trash");
+			                             Path.Combine("images", "trash"));
 
 		  if(!Directory.Exists(imgDir))
 		  { throw new ArgumentException(
@@ -379,11 +379,10 @@ namespace Elbenor.Biz.Factory
 			  catch(OutOfMemoryException)
 			  { File.Move(
 				        path, 
-				        String.Format("{0}\\{1}_{2}_{3}",
-				                       trashDir, 
+				        Path.Combine(trashDir, String.Format("{0}_{1}_{2}",
 						               mainCat.Name.ToLower().Substring(0, 3),
 				                       DateTime.Now.Ticks.ToString(),
-				                       photoFile)); }
+				                       photoFile))); }
 			}
 		  }
 		}

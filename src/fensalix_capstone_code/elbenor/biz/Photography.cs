@@ -52,6 +52,7 @@ namespace Elbenor.Biz.Photography
 
 
 	[Serializable]
+	[XmlInclude(typeof(Photo))]
 	public class PhotoFile
 	{
 		private string file;
@@ -310,18 +311,18 @@ namespace Elbenor.Biz.Photography
 		}
 
 		private void ParseSearchText()
-		{ if(searchText.IndexOf("and") >= 0)
+		{ searchOr = true;
+		  searchWordOne = searchWordTwo = searchWordThree = null;
+		  if(Array.IndexOf(searchText.Split(' '), "and") >= 0)
 		  { searchOr = false; }
 
 		  //split text into words as array and store
 		  //in instance string variables excluding 'or' and 'and'
-		  searchText = searchText.Replace("or", String.Empty);
-		  searchText = searchText.Replace("and", String.Empty);
 		  string textTrim = searchText.Trim();
 		  string[] wordAry = textTrim.Split(' ');
 		  int wordCnt = 1;
 		  foreach(string word in wordAry)
-		  { if(word.Trim().Length > 1)
+		  { if(word.Trim().Length > 1 && word != "or" && word != "and")
 		    { switch(wordCnt)
 			  { case 1: searchWordOne = word.Trim(); break;
 				case 2: searchWordTwo = word.Trim(); break;
