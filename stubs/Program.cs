@@ -87,7 +87,23 @@ class Session(TcpClient client)
 			bool leftNull = (m[pos++] & 2) != 0;
 			byte type = m[pos++];
 			object value = DBNull.Value;
-			if (type == 0xe7)
+			if (type == 0xe7 && BitConverter.ToUInt16(m, pos) == 0xffff)
+			{
+				// nvarchar(max): an 8-byte total (-1 for NULL), then chunks of a 4-byte length and data, ending with 0
+				pos += 7;
+				if (BitConverter.ToInt64(m, pos) == -1)
+					pos += 8;
+				else
+				{
+					var text = new MemoryStream();
+					for (pos += 8; (length = BitConverter.ToInt32(m, pos)) != 0; pos += 4 + length)
+						text.Write(m, pos + 4, length);
+					value = Encoding.Unicode.GetString(text.ToArray());
+					pos += 4;
+				}
+				length = 0;
+			}
+			else if (type == 0xe7)
 			{
 				length = BitConverter.ToUInt16(m, pos + 7);
 				pos += 9;
