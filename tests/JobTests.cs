@@ -123,8 +123,9 @@ public class JobTests
 		full.ShowHome = true;
 		PhotoFactory.Update(full);
 		Assert.Equal(new[] { full.Id }, Ids(PhotoFactory.GetPics(thumb)));
-		Assert.Contains(full.Id, Ids(PhotoFactory.GetHomePics()));
-		Assert.DoesNotContain(thumb.Id, Ids(PhotoFactory.GetHomePics()));
+		int[] home = Ids(PhotoFactory.GetHomePics());
+		Assert.Contains(full.Id, home);
+		Assert.DoesNotContain(thumb.Id, home);
 	}
 
 	[Fact]
