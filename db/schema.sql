@@ -8,11 +8,10 @@ CREATE TABLE admins (
 );
 
 CREATE TABLE cats_main (
-	cat_id INT PRIMARY KEY,
+	cat_id INT AUTO_INCREMENT PRIMARY KEY,
 	name VARCHAR(50) NOT NULL,
 	on_pic_id INT NULL,
-	off_pic_id INT NULL,
-	listed BOOLEAN NOT NULL DEFAULT TRUE
+	off_pic_id INT NULL
 );
 
 -- the MainCat values
@@ -60,16 +59,16 @@ CREATE PROCEDURE pr_login(user_name VARCHAR(50), password VARCHAR(50))
 	SELECT COALESCE((SELECT a.admin_id FROM admins a WHERE a.user_name = user_name AND a.pass = password), 0);
 
 CREATE PROCEDURE pr_cats_main_get()
-	SELECT cat_id, name, on_pic_id, off_pic_id FROM cats_main WHERE listed ORDER BY cat_id;
+	SELECT cat_id, name, on_pic_id, off_pic_id FROM cats_main ORDER BY cat_id;
 
 CREATE PROCEDURE pr_cat_main_get(cat_id INT)
 	SELECT c.cat_id, c.name, c.on_pic_id, c.off_pic_id FROM cats_main c WHERE c.cat_id = cat_id;
 
 DELIMITER //
-CREATE PROCEDURE pr_cat_main_add(cat_id INT, on_pic_id INT, off_pic_id INT)
+CREATE PROCEDURE pr_cat_main_add(name VARCHAR(50), on_pic_id INT, off_pic_id INT)
 BEGIN
-	UPDATE cats_main c SET c.listed = TRUE, c.on_pic_id = on_pic_id, c.off_pic_id = off_pic_id WHERE c.cat_id = cat_id;
-	SELECT c.cat_id FROM cats_main c WHERE c.cat_id = cat_id;
+	INSERT INTO cats_main (name, on_pic_id, off_pic_id) VALUES (name, on_pic_id, off_pic_id);
+	SELECT LAST_INSERT_ID();
 END //
 
 CREATE PROCEDURE pr_pic_add(file_name VARCHAR(100), pic_type INT, name VARCHAR(100), description VARCHAR(500),
@@ -82,7 +81,7 @@ END //
 DELIMITER ;
 
 CREATE PROCEDURE pr_cat_main_remove(cat_id INT)
-	UPDATE cats_main c SET c.listed = FALSE WHERE c.cat_id = cat_id;
+	DELETE FROM cats_main WHERE cats_main.cat_id = cat_id;
 
 CREATE PROCEDURE pr_pic_update(pic_id INT, file_name VARCHAR(100), pic_type INT, name VARCHAR(100),
 	description VARCHAR(500), height INT, width INT, show_home BOOLEAN, pic_order INT)

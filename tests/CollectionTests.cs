@@ -61,9 +61,9 @@ public class CollectionTests
 		files[0].Height = 30;
 		Assert.Contains("file=\"1.png\" height=\"30\"", files.Xml);
 		var photos = new PhotoCollection();
-		photos.Add(new Photo { Id = 7, FileName = "a.png", Description = "red barn" });
+		photos.Add(new Photo { Id = 7, FileName = "a.png", Description = "café in Zürich" });
 		Assert.Contains("id=\"7\"", photos.Xml);
-		Assert.Contains("description=\"red barn\"", photos.Xml);
+		Assert.Contains("description=\"café in Zürich\"", photos.Xml);
 	}
 
 	[Fact]
@@ -93,7 +93,8 @@ public class CollectionTests
 		Assert.False(cats.Exists("Places"));
 		Assert.Throws<ArgumentOutOfRangeException>(() => cats[3]);
 		Assert.Throws<ArgumentException>(() => cats["Things"]);
-		cats.Remove(cats[MainCat.Things]);
-		Assert.False(cats.Exists("things"));
+		cats.Remove(cats[MainCat.People]);
+		Assert.False(cats.Exists("people"));
+		Assert.Equal(3, cats["things"].Id);
 	}
 }

@@ -58,17 +58,15 @@ public class JobTests
 	}
 
 	[Fact]
-	public void ACategoryIsRemovedAndAddedBackWithItsRolloverImages()
+	public void ACategoryIsAddedWithItsRolloverImagesAndRemoved()
 	{
 		Photo on = Add(MainCat.Things, "on.png", PhotoType.Thumbnail, "on"), off = Add(MainCat.Things, "off.png", PhotoType.Thumbnail, "off");
-		MainCategory things = Cat(MainCat.Things);
-		things.Remove();
-		Assert.False(CatFactory.GetMainCats().Exists("things"));
-		things.OnImage = on;
-		things.OffImage = off;
-		things.Add();
-		var back = (MainCategory)CatFactory.GetMainCats()["things"];
-		Assert.Equal(new[] { on.Id, off.Id }, new[] { back.OnImage.Id, back.OffImage.Id });
+		var gardens = new MainCategory { Name = "Gardens", OnImage = on, OffImage = off };
+		gardens.Add();
+		var added = (MainCategory)CatFactory.GetMainCats()["gardens"];
+		Assert.Equal(new[] { gardens.Id, on.Id, off.Id }, new[] { added.Id, added.OnImage.Id, added.OffImage.Id });
+		gardens.Remove();
+		Assert.False(CatFactory.GetMainCats().Exists("gardens"));
 	}
 
 	[Fact]

@@ -157,7 +157,7 @@ namespace Elbenor.Biz.Categories
 				if(!nameList.ContainsKey(index))
 				{ throw new ArgumentException(String.Format("No category exists with the name of {0}", index), "index"); }
 
-				return ((Category)catList[((int)nameList[index])]);
+				return ((Category)nameList[index]);
 			}
 		}
 
@@ -171,7 +171,7 @@ namespace Elbenor.Biz.Categories
 		public void Add(Category newCat)
 		{ catList.Add(newCat);
 		  if(newCat.GetType() == typeof(MainCategory))
-		  { nameList[newCat.Name.ToLower()] = (catList.Count - 1); }
+		  { nameList[newCat.Name.ToLower()] = newCat; }
 		}
 
 

@@ -87,7 +87,7 @@ namespace Elbenor.Biz.Factory
 
 		private static void HydrateCat(SubCategory subCat, SqlDataReader dr)
 		{ if (subCat.Parent == null)
-		  { subCat.Parent = GetMainCatById(dr.GetInt32(1)); }
+		  { subCat.Parent = GetMainCatById(dr.GetInt32(2)); }
 		  HydrateCat((Category)subCat, dr);
 		}
 
@@ -135,7 +135,7 @@ namespace Elbenor.Biz.Factory
 		public static void AddCategory(MainCategory mainCat)
 		{ SqlParameter[] param = SqlHelper.GetParams("pr_cat_main_add");
 
-		  param[0].Value = mainCat.Id;
+		  param[0].Value = mainCat.Name;
 		  if(mainCat.OnImage != null)
 		  { param[1].Value = mainCat.OnImage.Id; }
 		  if(mainCat.OffImage != null)
@@ -371,6 +371,7 @@ namespace Elbenor.Biz.Factory
 			    
 			    picFile.Height = editPhoto.Height;
 			    picFile.Width = editPhoto.Width;
+			    editPhoto.Dispose();
 			    picFile.FileName = photoFile;
 			    picFile.ImageFolder = mainCat.Name.ToLower();
 

@@ -259,7 +259,7 @@ namespace Elbenor.Biz.Photography
 				    exchangeFormatter.Serialize(memStream, this);
 				    memStream.Position = 0;
 
-				    return System.Text.Encoding.ASCII.GetString(memStream.ToArray()); 
+				    return new StreamReader(memStream).ReadToEnd(); 
 				}
 				catch (Exception ex)
 				{ return String.Format("Error: {0}", ex.ToString()); }
