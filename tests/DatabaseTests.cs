@@ -9,8 +9,8 @@ using Elbenor.Biz.Photography;
 using Elbenor.Data;
 using Xunit;
 
-// The jobs through the library, the SQL Server stand-in and MariaDB, with image files under the base directory.
-public class JobTests
+// The library through the SQL Server stand-in and MariaDB, with image files under the base directory.
+public class DatabaseTests
 {
 	static string Folder(string name)
 	{ return Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "images", name)).FullName; }
